@@ -368,22 +368,21 @@ namespace WindowsInfo
         }
 
         /// <summary>
-        /// Any Win32Nt platform maps to NT 4.0 here. Every other platform, including Win32s and CE,
-        /// goes to the else branch, where major 3 gives NT 3.51 and other majors are split by minor
-        /// number. For example, a Win32Windows report of 4.10 gives Windows 98, while a minor such
-        /// as 5 throws InvalidOperationException.
+        /// A Win32Nt platform maps to NT 4.0, or to NT 3.51 for major 3. Every other platform,
+        /// including Win32s and CE, is split by minor number. For example, a Win32Windows report of
+        /// 4.10 gives Windows 98, while a minor such as 5 throws InvalidOperationException.
         /// </summary>
         public static WinVersion TestLegacy(OsVersionInfo o)
         {
             WinVersion v;
 
-            if (o.OsPlatform == WinVersion.Platform.Win32Nt)
+            if (o.OsPlatform == WinVersion.Platform.Win32Nt && o.OsMajorVersion != 3)
             {
                 v = WinNt4;
             }
             else
             {
-                if (o.OsMajorVersion == 3)
+                if (o.OsPlatform == WinVersion.Platform.Win32Nt)
                 {
                     v = WinNt351;
                 }
@@ -417,12 +416,12 @@ namespace WindowsInfo
         }
 
         /// <summary>
-        /// Chooses Win10 for any major-10 report without looking at product type or suite. It then
-        /// copies the values and sets the edition in the same order as the other tests.
+        /// Chooses Win10 for a workstation and Win2016 for any other product type. It then copies
+        /// the values and sets the edition in the same order as the other tests.
         /// </summary>
         private static WinVersion TestOsVersion10(OsVersionInfo o)
         {
-            WinVersion windowsVersion = Win10;
+            WinVersion windowsVersion = (o.OsProduct == Product.Workstation) ? Win10 : Win2016;
 
             windowsVersion.CopyToMe(o);
 
@@ -548,10 +547,9 @@ namespace WindowsInfo
         }
 
         /// <summary>
-        /// Copies every raw field except the edition, which callers set afterwards. The reserved
-        /// byte and the extended flag keep their previous values. Because the targets are shared
-        /// static instances, a later call replaces values that an earlier caller may still be
-        /// reading.
+        /// Copies every raw field except the edition, which callers set afterwards. Because the
+        /// targets are shared static instances, a later call replaces values that an earlier caller
+        /// may still be reading.
         /// </summary>
         public void CopyToMe(OsVersionInfo o)
         {
@@ -565,6 +563,8 @@ namespace WindowsInfo
             _osProductType = o.OsProduct;
             _osSuiteFlags = o.OsSuite;
             _buildNumber = o.BuildNumber;
+            _osReserved = o.OsReserved;
+            _flagHasExtended = o.FlagHasExtended;
         }
 
         /// <summary>
