@@ -369,22 +369,23 @@ namespace WindowsInfo
 
         /// <summary>
         /// A Win32Nt platform maps to NT 4.0, or to NT 3.51 for major 3. Every other platform,
-        /// including Win32s and CE, is split by minor number. For example, a Win32Windows report of
-        /// 4.10 gives Windows 98, while a minor such as 5 throws InvalidOperationException.
+        /// including Win32s and CE, gives Win32s for major 3 and is otherwise split by minor
+        /// number. For example, a Win32Windows report of 4.10 gives Windows 98, while a minor such
+        /// as 5 throws InvalidOperationException.
         /// </summary>
         public static WinVersion TestLegacy(OsVersionInfo o)
         {
             WinVersion v;
 
-            if (o.OsPlatform == WinVersion.Platform.Win32Nt && o.OsMajorVersion != 3)
+            if (o.OsPlatform == WinVersion.Platform.Win32Nt)
             {
-                v = WinNt4;
+                v = (o.OsMajorVersion == 3) ? WinNt351 : WinNt4;
             }
             else
             {
-                if (o.OsPlatform == WinVersion.Platform.Win32Nt)
+                if (o.OsMajorVersion == 3)
                 {
-                    v = WinNt351;
+                    v = Win32;
                 }
                 else
                 {

@@ -35,6 +35,7 @@ namespace WindowsInfo.Tests
     [InlineData("WIN_MAJOR=5;WIN_MINOR=3;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=1", "Invalid Win32Windows MinorVersion: 3")]
     [InlineData("WIN_MAJOR=4;WIN_PLATFORM=2;WIN_CSD=Service Pack 6;WIN_SP_MAJOR=6;WIN_PRODUCT_TYPE=3;WIN_SUITE=2", "Windows NT 4.0 Enterprise Server [Enterprise] Service Pack 6.0 Ver 4.0.0 ")]
     [InlineData("WIN_MAJOR=3;WIN_MINOR=51;WIN_BUILD=1057;WIN_PLATFORM=2", "Windows NT 3.51 Undefined [] Service Pack 0.0 Ver 3.51.1057 ")]
+    [InlineData("WIN_MAJOR=3;WIN_MINOR=10;WIN_PLATFORM=0", "Windows 32s Undefined [")]
     [InlineData("WIN_MAJOR=4;WIN_PLATFORM=1", "Windows 95 Undefined [")]
     [InlineData("WIN_MAJOR=4;WIN_MINOR=10;WIN_PLATFORM=1;WIN_PRODUCT_TYPE=1", "Windows 98 Workstation (legacy) [")]
     [InlineData("WIN_MAJOR=4;WIN_MINOR=90;WIN_PLATFORM=1;WIN_PRODUCT_TYPE=1", "Windows ME Workstation (legacy) [")]
