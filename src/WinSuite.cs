@@ -120,12 +120,12 @@ namespace WindowsInfo
       /// <summary>
       /// Storage Server Product.
       /// </summary>
-      StorageServer = 0x00001000,
+      StorageServer = 0x00002000,
 
       /// <summary>
       /// Windows Home Server suite.
       /// </summary>
-      WhServer = 0x00004000
+      WhServer = 0x00008000
     }
     #region Constructors
     /// <summary>

@@ -15,6 +15,8 @@ namespace WindowsInfo.Tests
       Assert.Same(WinEdition.ServerStandard, edition);
       Assert.Same(WinSuite.Blade, suite);
       Assert.Equal(1024, (int)WinSuite.Blade);
+      Assert.Equal(WinSuite.OsSuites.StorageServer, (WinSuite.OsSuites)(int)WinSuite.ServerStorage);
+      Assert.Equal(WinSuite.OsSuites.WhServer, (WinSuite.OsSuites)(int)WinSuite.ServerHome);
     }
 
     [Fact]
