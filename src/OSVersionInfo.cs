@@ -27,6 +27,7 @@ namespace WindowsInfo
     /// GetOSSuiteFlags).
     /// </summary>
     private WinSuite _osSuiteFlags;
+    private ushort _osSuiteMask;
     private WinVersion.Product _osProductType;
     private WinVersion.Architecture _osArchitecture;
     private int _osMajorVersion;
@@ -92,6 +93,11 @@ namespace WindowsInfo
     public WinSuite OsSuite
     {
       get { return _osSuiteFlags; }
+    }
+
+    public ushort OsSuiteMask
+    {
+      get { return _osSuiteMask; }
     }
 
     public WinVersion.Architecture OsArchitecture
@@ -395,6 +401,7 @@ namespace WindowsInfo
       _osCsdVersion = info.CSDVersion;
       // See GetOSSuiteFlags for how the mask becomes a WinSuite.
       _osSuiteFlags = GetOSSuiteFlags(info.SuiteMask);
+      _osSuiteMask = info.SuiteMask;
       // Throws if the product type byte is not 1, 2 or 3, which aborts the constructor.
       _osProductType = GetOSProductType(info.ProductType);
       _osMajorService = info.ServicePackMajor;

@@ -205,7 +205,7 @@ namespace WindowsInfo
     public static WinEdition Get(WinVersion wv)
     {
       Console.WriteLine("Major:{0}   Minor:{1}   Product:{2}", wv.OsMajorVersion, wv.OsMinorVersion, wv.OsProduct);
-      return Get(wv.OsMajorVersion,  wv.OsMinorVersion, (int)wv.OsMajorService, (int)wv.OsMinorService, (int)wv.OsProduct, (int)wv.OsSuite);
+      return Get(wv.OsMajorVersion,  wv.OsMinorVersion, (int)wv.OsMajorService, (int)wv.OsMinorService, (int)wv.OsProduct, wv.OsSuiteMask);
     }
 
     /// <summary>

@@ -153,6 +153,7 @@ namespace WindowsInfo
 
         private WinVersion.Platform _osPlatformId;
         private WinSuite _osSuiteFlags;
+        private ushort _osSuiteMask;
         private WinVersion.Product _osProductType;
         private WinVersion.Architecture _osArchitecture;
         private WinEdition _osEdition;
@@ -250,6 +251,11 @@ namespace WindowsInfo
         public WinSuite OsSuite
         {
             get { return _osSuiteFlags; }
+        }
+
+        public ushort OsSuiteMask
+        {
+            get { return _osSuiteMask; }
         }
 
         public WinVersion.Architecture OsArchitecture
@@ -514,15 +520,15 @@ namespace WindowsInfo
                     break;
 
                 // Minor 2 is shared by four releases, so the checks run in order. A workstation
-                // product gives XP x64, then a suite exactly equal to ServerHome gives Home
-                // Server; this is an equality test, not a bit test. Otherwise the system metric
-                // for 89 decides: zero gives 2003, and any other value gives 2003 R2.
+                // product gives XP x64, then a suite mask carrying the ServerHome bit gives Home
+                // Server. Otherwise the system metric for 89 decides: zero gives 2003, and any
+                // other value gives 2003 R2.
                 case 2:
                     if (o.OsProduct == Product.Workstation)
                     {
                         v = WinXPx64;
                     }
-                    else if (o.OsSuite == WinSuite.ServerHome)
+                    else if ((o.OsSuiteMask & (int)WinSuite.ServerHome) != 0)
                     {
                         v = WinHomeServer;
                     }
@@ -563,6 +569,7 @@ namespace WindowsInfo
             _osPlatformId = o.OsPlatform;
             _osProductType = o.OsProduct;
             _osSuiteFlags = o.OsSuite;
+            _osSuiteMask = o.OsSuiteMask;
             _buildNumber = o.BuildNumber;
             _osReserved = o.OsReserved;
             _flagHasExtended = o.FlagHasExtended;

@@ -30,7 +30,7 @@ namespace WindowsInfo.Tests
     [InlineData("WIN_MAJOR=5;WIN_MINOR=1;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=1;WIN_SUITE=0x200", "Windows XP Home (legacy) [Personal]")]
     [InlineData("WIN_MAJOR=5;WIN_MINOR=2;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=1;WIN_SUITE=0x100", "Windows XP x64 Professional [")]
     [InlineData("WIN_MAJOR=5;WIN_MINOR=2;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=3;WIN_SUITE=0x8000", "Windows Home Server Standard Server [")]
-    [InlineData("WIN_MAJOR=5;WIN_MINOR=2;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=3;WIN_SUITE=0x10", "Windows 2003 Standard Server [")]
+    [InlineData("WIN_MAJOR=5;WIN_MINOR=2;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=3;WIN_SUITE=0x110", "Windows 2003 Standard Server [")]
     [InlineData("WIN_MAJOR=5;WIN_MINOR=2;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=3;WIN_SUITE=0x10;WIN_SERVERR2=1", "Windows 2003 R2 Standard Server [")]
     [InlineData("WIN_MAJOR=5;WIN_MINOR=3;WIN_PLATFORM=2;WIN_PRODUCT_TYPE=1", "Invalid Win32Windows MinorVersion: 3")]
     [InlineData("WIN_MAJOR=4;WIN_PLATFORM=2;WIN_CSD=Service Pack 6;WIN_SP_MAJOR=6;WIN_PRODUCT_TYPE=3;WIN_SUITE=2", "Windows NT 4.0 Enterprise Server [Enterprise] Service Pack 6.0 Ver 4.0.0 ")]
