@@ -355,17 +355,17 @@ namespace WindowsInfo
                 os = TestOsVersion10(osVers);
             }
 
-            if (osVers.OsMajorVersion == 6)
+            if (osVers.OsMajorVersion == MajorVer.Vista)
             {
                 os = TestOsVersion6(osVers);
             }
 
-            if (osVers.OsMajorVersion == 5)
+            if (osVers.OsMajorVersion == MajorVer.WinNt5)
             {
                 os = TestOsVersion5(osVers);
             }
 
-            if (osVers.OsMajorVersion <= 4)
+            if (osVers.OsMajorVersion <= MajorVer.WinNt4)
             {
                 os = TestLegacy(osVers);
             }
@@ -385,7 +385,7 @@ namespace WindowsInfo
 
             if (o.OsPlatform == WinVersion.Platform.Win32Nt)
             {
-                v = (o.OsMajorVersion == 3) ? WinNt351 : WinNt4;
+                v = (o.OsMajorVersion == MajorVer.WinNt351) ? WinNt351 : WinNt4;
             }
             else
             {
@@ -397,13 +397,13 @@ namespace WindowsInfo
                 {
                     switch (o.OsMinorVersion)
                     {
-                        case 0:
+                        case MinorVer.Win95:
                             v = Win95;
                             break;
-                        case 10:
+                        case MinorVer.Win98:
                             v = Win98;
                             break;
-                        case 90:
+                        case MinorVer.WinMe:
                             v = WinMe;
                             break;
                         default:
@@ -447,7 +447,7 @@ namespace WindowsInfo
             // domain controller gives Server 2012. Any other minor throws.
             switch (o.OsMinorVersion)
             {
-                case 0:
+                case MinorVer.Vista:
                     if (o.OsProduct == Product.Workstation)
                     {
                         v = Vista;
@@ -458,7 +458,7 @@ namespace WindowsInfo
                     }
                     break;
 
-                case 1:
+                case MinorVer.Win7:
 
                     if (o.OsProduct == Product.Workstation)
                     {
@@ -470,7 +470,7 @@ namespace WindowsInfo
                     }
                     break;
 
-                case 2:
+                case MinorVer.Win8:
                     if (o.OsProduct == Product.Workstation)
                     {
                         v = Win8;
@@ -482,7 +482,7 @@ namespace WindowsInfo
                     break;
 
 
-                case 3:
+                case MinorVer.Win81:
                     if (o.OsProduct == Product.Workstation)
                     {
                         v = Win81;
@@ -511,11 +511,11 @@ namespace WindowsInfo
             // Minors 0 and 1 map straight to 2000 and XP, whatever the product type.
             switch (o.OsMinorVersion)
             {
-                case 0:
+                case MinorVer.Win2000:
                     v = Win2000;
                     break;
 
-                case 1:
+                case MinorVer.WinXp:
                     v = WinXp;
                     break;
 
@@ -523,7 +523,7 @@ namespace WindowsInfo
                 // product gives XP x64, then a suite mask carrying the ServerHome bit gives Home
                 // Server. Otherwise the system metric for 89 decides: zero gives 2003, and any
                 // other value gives 2003 R2.
-                case 2:
+                case MinorVer.Win2003:
                     if (o.OsProduct == Product.Workstation)
                     {
                         v = WinXPx64;
