@@ -200,12 +200,12 @@ namespace WindowsInfo
     }
 
     /// <summary>
-    /// Unpacks the WinVersion values and passes them, cast to int, to the numeric overload.
+    /// Unpacks the WinVersion values and passes them, as int, to the numeric overload.
     /// </summary>
     public static WinEdition Get(WinVersion wv)
     {
       Console.WriteLine("Major:{0}   Minor:{1}   Product:{2}", wv.OsMajorVersion, wv.OsMinorVersion, wv.OsProduct);
-      return Get(wv.OsMajorVersion,  wv.OsMinorVersion, (int)wv.OsMajorService, (int)wv.OsMinorService, (int)wv.OsProduct, wv.OsSuiteMask);
+      return Get(wv.OsMajorVersion,  wv.OsMinorVersion, wv.OsMajorService, wv.OsMinorService, (int)wv.OsProduct, wv.OsSuiteMask);
     }
 
     /// <summary>

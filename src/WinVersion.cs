@@ -432,8 +432,7 @@ namespace WindowsInfo
 
             windowsVersion.CopyToMe(o);
 
-            var edition = WinEdition.Get(windowsVersion);
-            windowsVersion.OsEdition = edition;
+            windowsVersion.OsEdition = WinEdition.Get(windowsVersion);
 
             return windowsVersion;
         }
