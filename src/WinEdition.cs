@@ -153,12 +153,12 @@ namespace WindowsInfo
     /// Registers the new instance in Edition, so each code can be used once. A derived class
     /// calling this with an existing code throws.
     /// </summary>
-    protected WinEdition(int version, string name)
+    protected WinEdition(int index, string name)
     {
-      this.Index = version;
+      this.Index = index;
       this.Name = name;
 
-      Edition.Add(version, this);
+      Edition.Add(index, this);
     }
 
     /// <summary>
@@ -194,9 +194,9 @@ namespace WindowsInfo
     /// </summary>
     public static implicit operator WinEdition(int index)
     {
-      WinEdition version;
-      Edition.TryGetValue(index, out version);
-      return version;
+      WinEdition edition;
+      Edition.TryGetValue(index, out edition);
+      return edition;
     }
 
     /// <summary>

@@ -132,12 +132,12 @@ namespace WindowsInfo
     /// Registers the instance under its value, so a value that is already registered makes it
     /// throw.
     /// </summary>
-    protected WinSuite(int version, string name)
+    protected WinSuite(int index, string name)
     {
-      this.Index = version;
+      this.Index = index;
       this.Name = name;
 
-      Product.Add(version, this);
+      Product.Add(index, this);
     }
 
     /// <summary>
@@ -179,9 +179,9 @@ namespace WindowsInfo
     /// </summary>
     public static implicit operator WinSuite(int index)
     {
-      WinSuite product;
-      Product.TryGetValue(index, out product);
-      return product;
+      WinSuite suite;
+      Product.TryGetValue(index, out suite);
+      return suite;
     }
 
     #endregion // Overloaded Operators
